@@ -716,7 +716,7 @@ namespace Evisnap
             }
             CallMethod(objExcelApp,"Quit");
 
-            Marshal.ReleaseComObject(objExcelApp);
+            ReleaseComObjectSafe(objExcelApp);
             blFlag=true;
 
             return blFlag;
@@ -793,13 +793,22 @@ namespace Evisnap
             Type typeFromProgID;
             // A null or empty server name creates the object locally. Otherwise the object is
             // created on that server, and a lookup failure throws.
-            if (i_strServerName == null || i_strServerName.Length == 0)
+            try
             {
-                typeFromProgID = Type.GetTypeFromProgID(i_strProgramId);
+                if (i_strServerName == null || i_strServerName.Length == 0)
+                {
+                    typeFromProgID = Type.GetTypeFromProgID(i_strProgramId);
+                }
+                else
+                {
+                    typeFromProgID = Type.GetTypeFromProgID(i_strProgramId, i_strServerName, true);
+                }
             }
-            else
+            catch (NotImplementedException)
             {
-                typeFromProgID = Type.GetTypeFromProgID(i_strProgramId, i_strServerName, true);
+                // No COM activation (as under Mono): the class in the program's folder whose
+                // ProgId matches is created instead.
+                return Microsoft.VisualBasic.Interaction.CreateObject(i_strProgramId, "");
             }
             if (typeFromProgID == null)
             {
