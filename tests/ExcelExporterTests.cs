@@ -112,7 +112,7 @@ namespace Evisnap.Tests
         [Fact]
         public void ExportPutsEachCommentAndPictureBelowTheLastInANewWorkbook()
         {
-            string folder = Configure();
+            Configure();
             DateTime first = new DateTime(2026, 12, 13, 10, 20, 30, 456);
 
             Export(Snap(first, false), Snap(first.AddSeconds(1), false));
