@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Reflection;
 using System.Xml;
 using System.Xml.XPath;
@@ -460,10 +461,9 @@ namespace Evisnap
 
             try
             {
-                // This assignment writes the field directly and skips the ImageFolder setter. The
-                // trailing-backslash rule is not applied, and a missing key stores null instead of
-                // raising the exception that would select the ".\\" fallback.
-                M_strImageFolder = ConfigurationSettings.AppSettings["IMAGE_FOLDER"];
+                // The ImageFolder setter adds the trailing backslash. It ignores a missing key or
+                // an empty value, which keep the current folder, ".\\" at start.
+                ImageFolder = ConfigurationSettings.AppSettings["IMAGE_FOLDER"];
             }
             catch
             {
@@ -472,9 +472,8 @@ namespace Evisnap
 
             try
             {
-                // A missing key yields null here rather than an exception, so the "EVI" fallback
-                // applies only when reading the settings itself throws.
-                M_strImageFileName = ConfigurationSettings.AppSettings["IMAGE_FILE_NAME"];
+                // A missing key yields null rather than an exception, and falls back to "EVI" too.
+                M_strImageFileName = ConfigurationSettings.AppSettings["IMAGE_FILE_NAME"] ?? "EVI";
             }
             catch
             {
@@ -526,10 +525,10 @@ namespace Evisnap
 
             try
             {
-                // The ExcelFolder setter is bypassed, so no trailing backslash is added.
-                // FetchParameter concatenates this value directly with the file name, so a value
-                // such as "C:\out" produces "C:\outEVI.xls".
-                M_strExcelFolder = ConfigurationSettings.AppSettings["EXCEL_FOLDER"];
+                // FetchParameter concatenates this value directly with the file name, so the
+                // ExcelFolder setter adds the trailing backslash: "C:\out" produces
+                // "C:\out\EVI.xls". A missing key or an empty value keeps the current folder.
+                ExcelFolder = ConfigurationSettings.AppSettings["EXCEL_FOLDER"];
             }
             catch
             {
@@ -538,7 +537,7 @@ namespace Evisnap
 
             try
             {
-                M_strExcelFileName = ConfigurationSettings.AppSettings["EXCEL_FILE_NAME"];
+                M_strExcelFileName = ConfigurationSettings.AppSettings["EXCEL_FILE_NAME"] ?? "EVI";
             }
             catch
             {
@@ -633,9 +632,9 @@ namespace Evisnap
 
             try
             {
-                // The fallback is an empty string, while the field initializer is "yyyy/MM/dd
-                // HH:mm:ss".
-                M_strExcelCommentDatetimeFormat = ConfigurationSettings.AppSettings["EXCEL_COMMENT_DATETIME_FORMAT"];
+                // The fallback, for a missing key too, is an empty string, while the field
+                // initializer is "yyyy/MM/dd HH:mm:ss".
+                M_strExcelCommentDatetimeFormat = ConfigurationSettings.AppSettings["EXCEL_COMMENT_DATETIME_FORMAT"] ?? "";
             }
             catch
             {
@@ -679,10 +678,10 @@ namespace Evisnap
         public static int SaveConfigFile()
         {
             // The settings file is located by the entry assembly's name, for example "Evisnap"
-            // gives "Evisnap.exe.config". It is resolved against the current working directory,
-            // not the executable's folder.
+            // gives "Evisnap.exe.config", in the executable's folder, where LoadConfigFile read it.
             Assembly pointToAssemblyAnchor = Assembly.GetEntryAssembly();
             string assemblyName = pointToAssemblyAnchor.GetName().Name;
+            string configFile = Path.Combine(Path.GetDirectoryName(pointToAssemblyAnchor.Location), assemblyName + ".exe.config");
 
             try
             {
@@ -690,7 +689,7 @@ namespace Evisnap
                 // The resolver is cleared so that loading the file does not fetch external DTDs or
                 // entities.
                 xmlDocument.XmlResolver = null;
-                xmlDocument.Load(assemblyName + ".exe.config");
+                xmlDocument.Load(configFile);
 
                 // The flags are written as "1" and "0", matching the nonzero-means-true rule in
                 // LoadConfigFile.
@@ -714,7 +713,7 @@ namespace Evisnap
                 SetXmlDocumentFromKeyValue(xmlDocument,"EXCEL_COMMENT_DATETIME_FORMAT",M_strExcelCommentDatetimeFormat);
 
                 // Any load or save failure is swallowed and reported only by a return of 1.
-                xmlDocument.Save(assemblyName + ".exe.config");
+                xmlDocument.Save(configFile);
             }
             catch
             {

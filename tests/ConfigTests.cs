@@ -18,13 +18,19 @@ namespace Evisnap.Tests
         }
 
         // LoadConfigFile reads the settings once a process (Mono refreshes no section): each load runs in
-        // an AppDomain of its own, on a copy of the settings with these values.
-        static object[] LoadWith(string outputFlag, string ratio, string formatType)
+        // an AppDomain of its own, on a copy of the settings with these values (no folder keys for a null folder).
+        static object[] LoadWith(string outputFlag, string ratio, string formatType, string folder)
         {
             XmlDocument xmlDocument = Settings();
             Config.SetXmlDocumentFromKeyValue(xmlDocument, "EXCEL_OUTPUT_FLAG", outputFlag);
             Config.SetXmlDocumentFromKeyValue(xmlDocument, "EXCEL_IMAGE_RATIO", ratio);
             Config.SetXmlDocumentFromKeyValue(xmlDocument, "IMAGE_FORMAT_TYPE", formatType);
+            XmlNode appSettings = xmlDocument.SelectSingleNode("/configuration/appSettings");
+            foreach (string key in new[] { "EXCEL_FOLDER", "IMAGE_FOLDER" })
+                if (folder == null)
+                    appSettings.RemoveChild(appSettings.SelectSingleNode("add[@key='" + key + "']"));
+                else
+                    Config.SetXmlDocumentFromKeyValue(xmlDocument, key, folder);
             AppDomainSetup setup = new AppDomainSetup();
             setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
             setup.ConfigurationFile = Path.GetTempFileName();
@@ -47,20 +53,21 @@ namespace Evisnap.Tests
             Config.LoadConfigFile();
             AppDomain.CurrentDomain.SetData("loaded", new object[] {
                 Config.ExcelOutputFlag, Config.ExcelImageRatio, (int)Config.ImageFormatType,
-                Config.ExcelFileName, Config.ExcelCommentDatetimeFormat });
+                Config.ExcelFileName, Config.ExcelCommentDatetimeFormat, Config.ExcelFolder, Config.ImageFolder });
         }
 
         [Fact]
-        public void LoadConfigFileReadsTheSettingsAndFallsBackOnUnparsableValues()
+        public void LoadConfigFileReadsTheSettingsAndFallsBackOnUnparsableOrMissingValues()
         {
-            Assert.Equal(new object[] { false, 50, 2, "EVI", "yyyy/MM/dd HH:mm:ss.fff" }, LoadWith("0", "50", "2"));
-            Assert.Equal(new object[] { true, 75, 0, "EVI", "yyyy/MM/dd HH:mm:ss.fff" }, LoadWith("x", "abc", "9"));
+            Assert.Equal(new object[] { false, 50, 2, "EVI", "yyyy/MM/dd HH:mm:ss.fff", "out\\", "out\\" }, LoadWith("0", "50", "2", "out"));
+            Assert.Equal(new object[] { true, 75, 0, "EVI", "yyyy/MM/dd HH:mm:ss.fff", ".\\", ".\\" }, LoadWith("x", "abc", "9", null));
         }
 
         [Fact]
         public void SaveConfigFileWritesChangedValuesAndAddsNoKey()
         {
             string original = File.ReadAllText(SettingsFile);
+            string workingDirectory = Environment.CurrentDirectory;
             try
             {
                 XmlDocument xmlDocument = Settings();
@@ -70,6 +77,8 @@ namespace Evisnap.Tests
                 Config.ExcelFileName = "SAVED";
                 Config.ExcelCommentFlag = false;
 
+                // Started from another folder, the program still saves the settings it read.
+                Environment.CurrentDirectory = Path.GetTempPath();
                 Assert.Equal(0, Config.SaveConfigFile());
 
                 appSettings = Settings().SelectSingleNode("/configuration/appSettings");
@@ -80,6 +89,7 @@ namespace Evisnap.Tests
             }
             finally
             {
+                Environment.CurrentDirectory = workingDirectory;
                 File.WriteAllText(SettingsFile, original);
             }
         }
