@@ -315,10 +315,9 @@ namespace Evisnap
                     // example, "EVI" at 2024-01-02 03:04:05 becomes "EVI20240102030405.xls".
                     M_strFileDatetime=DateTime.Now.ToString("yyyyMMddHHmmss");
                     M_strCurrentExcelFile=Config.ExcelFolder+Config.ExcelFileName+M_strFileDatetime+".xls";
-                    // The field is set directly, so M_sheetInfo still holds the previously
-                    // selected sheet. The row and column writes below are stored into entry 0
-                    // using that old sheet's remaining values.
-                    M_CurrentSheetIndex=0;
+                    // The new workbook starts with a fresh table of three sheets, the first
+                    // selected.
+                    Init();
 
 
                     // A new workbook starts at row 2.
@@ -334,7 +333,7 @@ namespace Evisnap
                 {
 
                     M_strCurrentExcelFile=Config.ExcelFolder+Config.ExcelFileName+".xls";
-                    M_CurrentSheetIndex=0;
+                    Init();
 
                     CurrentSheetRow=2;
                     CurrentSheetColumn=1;
@@ -401,12 +400,11 @@ namespace Evisnap
                     try
                     {
                         // The image is saved to a temp file because Pictures.Insert takes a file
-                        // path. The file is deleted only if Export succeeds.
+                        // path. The file is deleted whether or not Export succeeds.
                         M_strCurrentImageFile=Path.GetTempFileName();
                         snapshot.image.Save(M_strCurrentImageFile);
 
                         Export(snapshot);
-                        File.Delete(M_strCurrentImageFile);
                     }
                     catch(Exception e)
                     {
@@ -414,6 +412,10 @@ namespace Evisnap
                         // running.
                         LogUtil.WriteLog("Excel出力でエラーが発生しました。" + e.Message
                             + e.StackTrace);
+                    }
+                    finally
+                    {
+                        File.Delete(M_strCurrentImageFile);
                     }
                     M_blExporting=false;
                     // A collection is forced after each export, which lets released COM wrappers
@@ -451,29 +453,34 @@ namespace Evisnap
             }
 
             objExcelApp = ExcelExporter.CreateObject("Excel.Application", null);
-            SetProperty(objExcelApp, "Visible", false);
+            try
+            {
+                SetProperty(objExcelApp, "Visible", false);
 
-            objExcelWorkbooks = GetProperty(objExcelApp, "Workbooks");
+                objExcelWorkbooks = GetProperty(objExcelApp, "Workbooks");
 
-            CallMethod(objExcelWorkbooks,
-                "Open",
-                M_strCurrentExcelFile,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,
-                System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,
-                System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing);
+                CallMethod(objExcelWorkbooks,
+                    "Open",
+                    M_strCurrentExcelFile,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,
+                    System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,
+                    System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing);
 
-            // Item 1 is the only workbook open in this hidden Excel instance.
-            objExcelWorkbook=GetProperty(objExcelWorkbooks,"Item",1);
-            objExcelSheets=GetProperty(objExcelWorkbook, "Sheets");
+                // Item 1 is the only workbook open in this hidden Excel instance.
+                objExcelWorkbook=GetProperty(objExcelWorkbooks,"Item",1);
+                objExcelSheets=GetProperty(objExcelWorkbook, "Sheets");
 
-            GetSheetInfo(objExcelSheets);
-
-            // Quit runs before the releases. Any exception above skips both, and it would leave
-            // the Excel process running.
-            CallMethod(objExcelApp,"Quit");
-            ReleaseComObjectSafe(objExcelSheets);
-            ReleaseComObjectSafe(objExcelWorkbook);
-            ReleaseComObjectSafe(objExcelWorkbooks);
-            ReleaseComObjectSafe(objExcelApp);
+                GetSheetInfo(objExcelSheets);
+            }
+            finally
+            {
+                // Quit runs before the releases, even when an exception above is thrown, so no
+                // Excel process is left running.
+                CallMethod(objExcelApp,"Quit");
+                ReleaseComObjectSafe(objExcelSheets);
+                ReleaseComObjectSafe(objExcelWorkbook);
+                ReleaseComObjectSafe(objExcelWorkbooks);
+                ReleaseComObjectSafe(objExcelApp);
+            }
 
             // After a rescan, the first sheet is selected again.
             CurrentSheetIndex = 1;
@@ -551,150 +558,161 @@ namespace Evisnap
         {
 
             object objExcelApp = ExcelExporter.CreateObject("Excel.Application", null);
-
-            SetProperty(objExcelApp, "Visible", false);
-            object objExcelWorkbooks = GetProperty(objExcelApp, "Workbooks");
-            bool blNewFlag=false;
-
-            // An existing file is opened. Otherwise a new workbook is added, and it is saved with
-            // SaveAs below.
-            if(File.Exists(M_strCurrentExcelFile) == true)
-            {
-                CallMethod (
-                    objExcelWorkbooks, 
-                    "Open",
-                    M_strCurrentExcelFile,
-                    System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,
-                    System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing);
-            }
-            else
-            {
-                CallMethod(
-                    objExcelWorkbooks,
-                    "Add",
-                    System.Type.Missing);
-                blNewFlag = true;
-            }
-
-            object objExcelWorkbook=GetProperty(objExcelWorkbooks,"Item",1);
-
-            // シート存在確認
-            object objExcelSheets=GetProperty(objExcelWorkbook,"Sheets");
+            object objExcelWorkbooks=null;
+            object objExcelWorkbook=null;
+            object objExcelSheets=null;
             object objPrevSheet=null;
             object objExcelSheet  =null;
-
-            if(i_snapShot.blNewSheet)
-            {
-                int n = int.Parse(GetProperty(objExcelSheets, "Count").ToString());
-                // A sheet is appended only when the next index would exceed the workbook's count.
-                // Otherwise the existing next sheet is reused.
-                if(CurrentSheetIndex + 1 > n)
-                {
-                    ExcelSheetInfo si;
-
-                    si.inRow=1;
-                    si.inColumn=1;
-                    si.inPictureCount=0;
-                    si.strName="";
-                    M_arraySheet.Add(si);
-
-                    // The new sheet is placed after the last sheet. The Add arguments are Before,
-                    // After, Count and Type.
-                    objPrevSheet=GetProperty(objExcelSheets,"Item",n);
-
-                    CallMethod(
-                        objExcelSheets,
-                        "Add",
-                        System.Type.Missing,
-                        objPrevSheet,
-                        1,
-                        System.Type.Missing);
-
-                }
-                // The next sheet is selected, and its row is set to 2 whether it was created or
-                // reused.
-                CurrentSheetIndex++;
-                CurrentSheetRow=2;
-
-            }
-
-            objExcelSheet=GetProperty(objExcelSheets,"Item",CurrentSheetIndex);
             object objCell=null;
+            object objCells=null;
+            object objPictures=null;
+            object objPicture=null;
 
-            object objCells = GetProperty(objExcelSheet,"Cells");
-
-            if(Config.ExcelCommentFlag==true)
+            try
             {
-                string strComment=Config.ExcelCommentMessage1;
-                if(Config.ExcelCommentDatetimeFlag==true)
+                SetProperty(objExcelApp, "Visible", false);
+                objExcelWorkbooks = GetProperty(objExcelApp, "Workbooks");
+                bool blNewFlag=false;
+
+                // An existing file is opened. Otherwise a new workbook is added, and it is saved with
+                // SaveAs below.
+                if(File.Exists(M_strCurrentExcelFile) == true)
                 {
-                    string strDateFormat=Config.ExcelCommentDatetimeFormat;
-                    strComment += i_snapShot.dateTime.ToString(strDateFormat);
+                    CallMethod (
+                        objExcelWorkbooks, 
+                        "Open",
+                        M_strCurrentExcelFile,
+                        System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,
+                        System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing,System.Type.Missing);
                 }
-                strComment += Config.ExcelCommentMessage2;
+                else
+                {
+                    CallMethod(
+                        objExcelWorkbooks,
+                        "Add",
+                        System.Type.Missing);
+                    blNewFlag = true;
+                }
 
-                // The comment takes one row, and the picture goes on the row below it.
+                objExcelWorkbook=GetProperty(objExcelWorkbooks,"Item",1);
+
+                // シート存在確認
+                objExcelSheets=GetProperty(objExcelWorkbook,"Sheets");
+
+                if(i_snapShot.blNewSheet)
+                {
+                    int n = int.Parse(GetProperty(objExcelSheets, "Count").ToString());
+                    // A sheet is appended only when the next index would exceed the workbook's count.
+                    // Otherwise the existing next sheet is reused.
+                    if(CurrentSheetIndex + 1 > n)
+                    {
+                        ExcelSheetInfo si;
+
+                        si.inRow=1;
+                        si.inColumn=1;
+                        si.inPictureCount=0;
+                        si.strName="";
+                        M_arraySheet.Add(si);
+
+                        // The new sheet is placed after the last sheet. The Add arguments are Before,
+                        // After, Count and Type.
+                        objPrevSheet=GetProperty(objExcelSheets,"Item",n);
+
+                        CallMethod(
+                            objExcelSheets,
+                            "Add",
+                            System.Type.Missing,
+                            objPrevSheet,
+                            1,
+                            System.Type.Missing);
+
+                    }
+                    // The next sheet is selected, and its row is set to 2 whether it was created or
+                    // reused.
+                    CurrentSheetIndex++;
+                    CurrentSheetRow=2;
+
+                }
+
+                objExcelSheet=GetProperty(objExcelSheets,"Item",CurrentSheetIndex);
+
+                objCells = GetProperty(objExcelSheet,"Cells");
+
+                if(Config.ExcelCommentFlag==true)
+                {
+                    string strComment=Config.ExcelCommentMessage1;
+                    if(Config.ExcelCommentDatetimeFlag==true)
+                    {
+                        string strDateFormat=Config.ExcelCommentDatetimeFormat;
+                        strComment += i_snapShot.dateTime.ToString(strDateFormat);
+                    }
+                    strComment += Config.ExcelCommentMessage2;
+
+                    // The comment takes one row, and the picture goes on the row below it.
+                    objCell = GetProperty(objCells,"Item",CurrentSheetRow,CurrentSheetColumn);
+
+                    SetProperty(objCell,"Value2",strComment);
+
+                    CurrentSheetRow++;
+                }
+
                 objCell = GetProperty(objCells,"Item",CurrentSheetRow,CurrentSheetColumn);
+                objPictures = GetProperty(objExcelSheet,"Pictures",System.Type.Missing);
 
-                SetProperty(objCell,"Value2",strComment);
+                objPicture = GetProperty(objPictures, "Insert",M_strCurrentImageFile,System.Type.Missing);
 
-                CurrentSheetRow++;
+                double dblPictureWidth=(double)GetProperty(objPicture,"Width");
+                double dblPictureHeight=(double)GetProperty(objPicture,"Height");
+                double dblCellLeft=(double)GetProperty(objCell,"Left");
+                double dblCellTop=(double)GetProperty(objCell,"Top");
+
+                // The ratio is a percentage. For example, a 400 by 300 pt picture at 75 becomes 300 by
+                // 225 pt.
+                double dblNewPictureWidth=dblPictureWidth*Config.ExcelImageRatio/100;
+                double dblNewPictureHeight=dblPictureHeight*Config.ExcelImageRatio/100;
+                double dblNewPictureLeft=dblCellLeft+Config.ExcelImageLeftMargin;
+
+                SetProperty(objPicture, "Width", dblNewPictureWidth);
+                SetProperty(objPicture, "Height", dblNewPictureHeight);
+                SetProperty(objPicture, "Left", dblNewPictureLeft);
+                SetProperty(objPicture, "Top", dblCellTop);
+
+                // Row現在位置を変更
+                double dblCellHeight=(double)GetProperty(objCell,"Height");
+                // The row advances by the picture height in rows plus 2, with the fraction truncated.
+                // For example, 225 pt over 15 pt rows gives 15 + 2 = 17. If the height is zero, the
+                // row is not advanced.
+                if(dblCellHeight!=0)
+                    CurrentSheetRow+=(int)(dblNewPictureHeight/dblCellHeight+2);
+
+                // A new workbook has no file name yet, so SaveAs is required for it.
+                if(blNewFlag==true)
+                    CallMethod(
+                        objExcelSheet,
+                        "SaveAs",
+                        M_strCurrentExcelFile,
+                        System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing,
+                        System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+                else
+                    CallMethod(objExcelWorkbook, "Save");
             }
+            finally
+            {
+                // Quit and the releases run even when a call above throws, so no hidden Excel
+                // is left running with the workbook open. The caller then logs the error.
+                CallMethod(objExcelApp,"Quit");
 
-            objCell = GetProperty(objCells,"Item",CurrentSheetRow,CurrentSheetColumn);
-            object objPictures = GetProperty(objExcelSheet,"Pictures",System.Type.Missing);
-
-            object objPicture = GetProperty(objPictures, "Insert",M_strCurrentImageFile,System.Type.Missing);
-
-            double dblPictureWidth=(double)GetProperty(objPicture,"Width");
-            double dblPictureHeight=(double)GetProperty(objPicture,"Height");
-            double dblCellLeft=(double)GetProperty(objCell,"Left");
-            double dblCellTop=(double)GetProperty(objCell,"Top");
-
-            // The ratio is a percentage. For example, a 400 by 300 pt picture at 75 becomes 300 by
-            // 225 pt.
-            double dblNewPictureWidth=dblPictureWidth*Config.ExcelImageRatio/100;
-            double dblNewPictureHeight=dblPictureHeight*Config.ExcelImageRatio/100;
-            double dblNewPictureLeft=dblCellLeft+Config.ExcelImageLeftMargin;
-
-            SetProperty(objPicture, "Width", dblNewPictureWidth);
-            SetProperty(objPicture, "Height", dblNewPictureHeight);
-            SetProperty(objPicture, "Left", dblNewPictureLeft);
-            SetProperty(objPicture, "Top", dblCellTop);
-
-            // Row現在位置を変更
-            double dblCellHeight=(double)GetProperty(objCell,"Height");
-            // The row advances by the picture height in rows plus 2, with the fraction truncated.
-            // For example, 225 pt over 15 pt rows gives 15 + 2 = 17. If the height is zero, the
-            // row is not advanced.
-            if(dblCellHeight!=0)
-                CurrentSheetRow+=(int)(dblNewPictureHeight/dblCellHeight+2);
-
-            // A new workbook has no file name yet, so SaveAs is required for it.
-            if(blNewFlag==true)
-                CallMethod(
-                    objExcelSheet,
-                    "SaveAs",
-                    M_strCurrentExcelFile,
-                    System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing,
-                    System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
-            else
-                CallMethod(objExcelWorkbook, "Save");
-
-            // Quit and the releases are skipped if any call above throws, and the caller then only
-            // logs the error.
-            CallMethod(objExcelApp,"Quit");
-
-            ReleaseComObjectSafe(objPrevSheet);
-            ReleaseComObjectSafe(objPicture);
-            ReleaseComObjectSafe(objPictures);
-            ReleaseComObjectSafe(objCells);
-            ReleaseComObjectSafe(objCell);
-            ReleaseComObjectSafe(objExcelSheet);
-            ReleaseComObjectSafe(objExcelSheets);
-            ReleaseComObjectSafe(objExcelWorkbook);
-            ReleaseComObjectSafe(objExcelWorkbooks);
-            ReleaseComObjectSafe(objExcelApp);
+                ReleaseComObjectSafe(objPrevSheet);
+                ReleaseComObjectSafe(objPicture);
+                ReleaseComObjectSafe(objPictures);
+                ReleaseComObjectSafe(objCells);
+                ReleaseComObjectSafe(objCell);
+                ReleaseComObjectSafe(objExcelSheet);
+                ReleaseComObjectSafe(objExcelSheets);
+                ReleaseComObjectSafe(objExcelWorkbook);
+                ReleaseComObjectSafe(objExcelWorkbooks);
+                ReleaseComObjectSafe(objExcelApp);
+            }
 
             return 0;
         }
