@@ -679,9 +679,9 @@ namespace Evisnap
         {
             // The settings file is located by the entry assembly's name, for example "Evisnap"
             // gives "Evisnap.exe.config", in the executable's folder, where LoadConfigFile read it.
-            Assembly pointToAssemblyAnchor = Assembly.GetEntryAssembly();
-            string assemblyName = pointToAssemblyAnchor.GetName().Name;
-            string configFile = Path.Combine(Path.GetDirectoryName(pointToAssemblyAnchor.Location), assemblyName + ".exe.config");
+            Assembly entryAssembly = Assembly.GetEntryAssembly();
+            string assemblyName = entryAssembly.GetName().Name;
+            string configFile = Path.Combine(Path.GetDirectoryName(entryAssembly.Location), assemblyName + ".exe.config");
 
             try
             {
