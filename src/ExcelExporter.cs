@@ -723,8 +723,6 @@ namespace Evisnap
         /// <returns>true/false</returns>
         public static bool IsExcelOk()
         {
-            bool blFlag = false;
-
             object objExcelApp = ExcelExporter.CreateObject("Excel.Application", null);
             // GetTypeFromProgID returns null when the ProgID is not registered.
             // Activator.CreateInstance failures are thrown to the caller, not turned into false.
@@ -735,9 +733,8 @@ namespace Evisnap
             CallMethod(objExcelApp,"Quit");
 
             ReleaseComObjectSafe(objExcelApp);
-            blFlag=true;
 
-            return blFlag;
+            return true;
         }
 
         /// <summary>
