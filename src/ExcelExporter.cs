@@ -495,8 +495,8 @@ namespace Evisnap
         /// <returns></returns>
         protected static int GetSheetInfo(object i_objExcelSheets)
         {
-            int n1;
-            int n2;
+            int inSheetCount;
+            int inRowBelowPicture;
             object objExcelSheet=null;
             object objPictures=null;
             object objPicture=null;
@@ -505,11 +505,11 @@ namespace Evisnap
             M_arraySheet.Clear();
 
             // Excel collections are 1-based, so the loop runs 1..Count.
-            n1=int.Parse(GetProperty(i_objExcelSheets,"Count").ToString());
+            inSheetCount=int.Parse(GetProperty(i_objExcelSheets,"Count").ToString());
 
-            for(int n=1; n<=n1; n++)
+            for(int n=1; n<=inSheetCount; n++)
             {
-                n2=0;
+                inRowBelowPicture=0;
                 ExcelSheetInfo si;
                 si.strName="";
                 si.inRow=1;
@@ -528,10 +528,10 @@ namespace Evisnap
                 {
                     objPicture=GetProperty(objPictures,"Item",m);
                     objCell=GetProperty(objPicture,"BottomRightCell");
-                    n2 = int.Parse(GetProperty(objCell,"Row").ToString())+1;
+                    inRowBelowPicture = int.Parse(GetProperty(objCell,"Row").ToString())+1;
 
-                    if(si.inRow<n2)
-                        si.inRow=n2;
+                    if(si.inRow<inRowBelowPicture)
+                        si.inRow=inRowBelowPicture;
 
                     ReleaseComObjectSafe(objCell);
                     ReleaseComObjectSafe(objPicture);
