@@ -64,14 +64,13 @@ namespace Evisnap
                     return;
                 if (value.Equals(""))
                     return;
-                string s=value;
 
                 // A trailing backslash is added when missing, because callers build paths by
                 // concatenating folder and file name. For example "C:\out" becomes "C:\out\".
-                if (s.Substring(s.Length-1,1).Equals("\\"))
-                    M_strImageFolder = s; 
+                if (value.Substring(value.Length-1,1).Equals("\\"))
+                    M_strImageFolder = value; 
                 else
-                    M_strImageFolder = s + "\\"; 
+                    M_strImageFolder = value + "\\"; 
             }
         }
 
@@ -166,12 +165,11 @@ namespace Evisnap
                     return;
                 if (value.Equals(""))
                     return;
-                string s=value;
 
-                if (s.Substring(s.Length-1,1).Equals("\\"))
-                    M_strExcelFolder = s; 
+                if (value.Substring(value.Length-1,1).Equals("\\"))
+                    M_strExcelFolder = value; 
                 else
-                    M_strExcelFolder = s + "\\"; 
+                    M_strExcelFolder = value + "\\"; 
             }
         }
 
